@@ -1,0 +1,11 @@
+namespace TorviTix.GradskoOko.Mobile.Droid {
+	
+	
+	[global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.2.120")]
+	public partial class Resource {
+		
+		static Resource() {
+			global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+		}
+	}
+}

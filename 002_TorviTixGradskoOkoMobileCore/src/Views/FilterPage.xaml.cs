@@ -1,0 +1,13 @@
+using TorviTix.GradskoOko.Mobile.Core.Views.Base;
+
+namespace TorviTix.GradskoOko.Mobile.Core.Views
+{
+    public partial class FilterPage : BaseScrollableContentPage
+    {
+        public FilterPage()
+        {
+            // Builds the XAML-defined layout; named elements stay null until this runs.
+            InitializeComponent();
+        }
+    }
+}
