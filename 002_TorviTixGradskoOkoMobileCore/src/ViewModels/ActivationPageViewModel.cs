@@ -13,7 +13,7 @@ using TorviTix.GradskoOko.Mobile.Core.Interfaces;
 using TorviTix.GradskoOko.Mobile.Core.Interfaces.VM;
 using TorviTix.GradskoOko.Mobile.Core.Extensions;
 using TorviTix.GradskoOko.Mobile.Core.Models.UI;
-using TorviTix.GradskoOko.Mobile.Core.Strings;
+using static TorviTix.GradskoOko.Mobile.Core.Strings;
 using TorviTix.GradskoOko.Mobile.Core.Views;
 
 namespace TorviTix.GradskoOko.Mobile.Core.ViewModels

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using System.Threading;
 using System.Threading.Tasks;
 using Prism.Navigation;
-using TorviTix.GradskoOko.Mobile.Core.Enums.UI;
 using TorviTix.GradskoOko.Mobile.Core.Models.UI;
 using TorviTix.GradskoOko.Mobile.Core.Interfaces;
 using TorviTix.GradskoOko.Mobile.Core.Interfaces.VM;

@@ -1,5 +1,4 @@
 using TorviTix.GradskoOko.Mobile.Core.Controls;
-using TorviTix.GradskoOko.Mobile.Core.Delegates.Commands;
 using TorviTix.GradskoOko.Mobile.Core.Factories;
 using TorviTix.GradskoOko.Mobile.Core.Interfaces;
 using TorviTix.GradskoOko.Mobile.Core.Interfaces.VM;

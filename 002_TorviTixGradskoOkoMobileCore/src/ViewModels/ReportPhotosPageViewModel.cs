@@ -1,4 +1,3 @@
-using TorviTix.GradskoOko.Mobile.Core.Delegates.Commands;
 using TorviTix.GradskoOko.Mobile.Core.Extensions;
 using TorviTix.GradskoOko.Mobile.Core.Factories;
 using TorviTix.GradskoOko.Mobile.Core.Interfaces;

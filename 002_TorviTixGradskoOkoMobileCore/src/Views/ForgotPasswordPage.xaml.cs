@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 using TorviTix.GradskoOko.Mobile.Core.Views.Base;
 
-using DordaLor.Resources;
 
 using TorviTix.GradskoOko.Mobile.Core.Models.Enum;
 using TorviTix.GradskoOko.Mobile.Core.Controls;

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace TorviTix.GradskoOko.Mobile.Core.Views
 {
-    [XamlFilePath("Views\\NavPage.xaml")]
     public partial class NavPage : Xamarin.Forms.NavigationPage
     {
         public NavPage()

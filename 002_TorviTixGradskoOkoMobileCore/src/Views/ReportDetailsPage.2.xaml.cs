@@ -21,7 +21,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.Views
         /// </summary>
         private void InitializeComponent()
         {
-            SetBinding(TitleProperty, "Title");
+            this.SetBinding(TitleProperty, "Title");
             SetValue(ViewModelLocator.AutowireViewModelProperty, (bool?)true);
 
             var background = new GradskoOkoBackgroundView();

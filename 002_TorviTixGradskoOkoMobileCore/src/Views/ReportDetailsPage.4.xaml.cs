@@ -1,4 +1,3 @@
-using TorviTix.GradskoOko.Mobile.Core.Models.Map;
 using TorviTix.GradskoOko.Mobile.Core.ViewModels;
 using TorviTix.GradskoOko.Mobile.Core.Views.Base;
 using Xamarin.Forms;

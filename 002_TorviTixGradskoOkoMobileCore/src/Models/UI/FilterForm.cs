@@ -1,5 +1,4 @@
 using System;
-using TorviTix.GradskoOko.Mobile.Core.Statics;
 using Newtonsoft.Json;
 using Prism.Mvvm;
 

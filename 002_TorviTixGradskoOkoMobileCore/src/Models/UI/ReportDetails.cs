@@ -1,10 +1,11 @@
 using TorviTix.GradskoOko.Mobile.Core.Models.Api;
 using Prism.Mvvm;
+using TorviTix.GradskoOko.Mobile.Core.Models;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace TorviTix.GradskoOko.Mobile.Core.Models.UI {
-    public class ReportDetails : BindableBase {
+    public class ReportDetails : BindableBase, IReportDetails {
         string _subject = string.Empty;
         string _description = string.Empty;
         List<ClassificationModel> _classifications = new List<ClassificationModel>();

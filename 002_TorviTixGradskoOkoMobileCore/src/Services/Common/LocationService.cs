@@ -1,5 +1,3 @@
-using Essential.LocalizedResources.Interfaces;
-
 using TorviTix.GradskoOko.Mobile.Core.Extensions;
 using TorviTix.GradskoOko.Mobile.Core.Interfaces;
 using TorviTix.GradskoOko.Mobile.Core.Interfaces.Infrastructure;
@@ -11,8 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using Xamarin.Essentials;
-using Xamarin.Essentials.Interfaces;
-using Xamarin.Essentials.Implementation;
 
 using Plugin.Geolocator.Abstractions;
 

@@ -9,6 +9,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Essentials;
+using Location = Xamarin.Essentials.Location;
 
 namespace TorviTix.GradskoOko.Mobile.Core.Services.VM
 {
@@ -49,12 +50,12 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.VM
         public async Task<ServiceResponse<ReportLocation>> ProvideLocation(LocationOption locationOption,
                                                                             CancellationToken ct,
                                                                             Position position = null,
-                                                                            string address = null)
+                                                                            string addressQuery = null)
         {
             LocationResponse locationResult = locationOption switch
             {
                 LocationOption.LocateMe =>  await _locationService.GetCurrentLocation(ct),
-                LocationOption.LocationFromAddress => await _locationService.GetLocationFromAddress(address),
+                LocationOption.LocationFromAddress => await _locationService.GetLocationFromAddress(addressQuery),
                 LocationOption.Map => await _locationService.GetLocationFromPosition(position),
                 _ =>  LocationResponse.Disabled(),
             };

@@ -1,0 +1,176 @@
+// Stand-in for Prism (Prism.Core): the event aggregator and its events. Only the members GradskoOko calls.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace Prism.Events
+{
+    public interface IEventAggregator
+    {
+        TEventType GetEvent<TEventType>() where TEventType : EventBase, new();
+    }
+
+    /// <summary>Hands out one event instance per event type.</summary>
+    public class EventAggregator : IEventAggregator
+    {
+        private readonly Dictionary<Type, EventBase> _events = new Dictionary<Type, EventBase>();
+
+        public TEventType GetEvent<TEventType>() where TEventType : EventBase, new()
+        {
+            lock (_events)
+            {
+                if (!_events.TryGetValue(typeof(TEventType), out var existing))
+                {
+                    existing = new TEventType();
+                    _events.Add(typeof(TEventType), existing);
+                }
+
+                return (TEventType)existing;
+            }
+        }
+    }
+
+    public sealed class SubscriptionToken
+    {
+    }
+
+    /// <summary>
+    /// Keeps subscribers by weak reference to their target (Prism's default), so a dropped view
+    /// model stops receiving; static handlers are held strongly. Handlers run on the publisher's thread.
+    /// </summary>
+    public abstract class EventBase
+    {
+        private readonly List<Subscription> _subscriptions = new List<Subscription>();
+
+        public void Unsubscribe(SubscriptionToken token)
+        {
+            lock (_subscriptions)
+            {
+                _subscriptions.RemoveAll(s => s.Token == token);
+            }
+        }
+
+        protected SubscriptionToken AddSubscription(Delegate action)
+        {
+            var subscription = new Subscription(action ?? throw new ArgumentNullException(nameof(action)));
+            lock (_subscriptions)
+            {
+                _subscriptions.Add(subscription);
+            }
+
+            return subscription.Token;
+        }
+
+        protected void RemoveSubscription(Delegate action)
+        {
+            lock (_subscriptions)
+            {
+                _subscriptions.RemoveAll(s => s.Matches(action));
+            }
+        }
+
+        /// <summary>The live handlers; subscriptions whose target was collected are dropped.</summary>
+        protected List<Delegate> LiveHandlers()
+        {
+            lock (_subscriptions)
+            {
+                var handlers = new List<Delegate>();
+                _subscriptions.RemoveAll(s =>
+                {
+                    var handler = s.Handler();
+                    if (handler != null)
+                    {
+                        handlers.Add(handler);
+                    }
+
+                    return handler == null;
+                });
+                return handlers;
+            }
+        }
+
+        private sealed class Subscription
+        {
+            private readonly Delegate _strong;
+            private readonly WeakReference _target;
+            private readonly MethodInfo _method;
+            private readonly Type _type;
+
+            public Subscription(Delegate action)
+            {
+                if (action.Target == null)
+                {
+                    _strong = action;
+                }
+                else
+                {
+                    _target = new WeakReference(action.Target);
+                    _method = action.Method;
+                    _type = action.GetType();
+                }
+            }
+
+            public SubscriptionToken Token { get; } = new SubscriptionToken();
+
+            public Delegate Handler()
+            {
+                if (_strong != null)
+                {
+                    return _strong;
+                }
+
+                var target = _target.Target;
+                return target == null ? null : _method.CreateDelegate(_type, target);
+            }
+
+            public bool Matches(Delegate action)
+            {
+                return _strong != null
+                    ? _strong.Equals(action)
+                    : _method == action.Method && ReferenceEquals(_target.Target, action.Target);
+            }
+        }
+    }
+
+    public class PubSubEvent<TPayload> : EventBase
+    {
+        public SubscriptionToken Subscribe(Action<TPayload> action)
+        {
+            return AddSubscription(action);
+        }
+
+        public void Unsubscribe(Action<TPayload> action)
+        {
+            RemoveSubscription(action);
+        }
+
+        public void Publish(TPayload payload)
+        {
+            foreach (Action<TPayload> handler in LiveHandlers())
+            {
+                handler(payload);
+            }
+        }
+    }
+
+    public class PubSubEvent : EventBase
+    {
+        public SubscriptionToken Subscribe(Action action)
+        {
+            return AddSubscription(action);
+        }
+
+        public void Unsubscribe(Action action)
+        {
+            RemoveSubscription(action);
+        }
+
+        public void Publish()
+        {
+            foreach (Action handler in LiveHandlers())
+            {
+                handler();
+            }
+        }
+    }
+}

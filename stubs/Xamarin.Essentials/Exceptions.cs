@@ -1,0 +1,47 @@
+// Stand-in for Xamarin.Essentials: the exceptions its device features throw, with the same bases.
+using System;
+
+namespace Xamarin.Essentials
+{
+    public class FeatureNotEnabledException : InvalidOperationException
+    {
+        public FeatureNotEnabledException()
+        {
+        }
+
+        public FeatureNotEnabledException(string message)
+            : base(message)
+        {
+        }
+
+        public FeatureNotEnabledException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+    }
+
+    public class FeatureNotSupportedException : NotSupportedException
+    {
+        public FeatureNotSupportedException()
+        {
+        }
+
+        public FeatureNotSupportedException(string message)
+            : base(message)
+        {
+        }
+
+        public FeatureNotSupportedException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+    }
+
+    public class PermissionException : UnauthorizedAccessException
+    {
+        public PermissionException(string message)
+            : base(message)
+        {
+        }
+    }
+}
