@@ -29,7 +29,7 @@ namespace GradskoOko.Tests
         private static readonly List<string> ToastList = new List<string>();
         private static readonly List<string> AlertList = new List<string>();
 
-        public static Store Store { get; }
+        public static Store Server { get; }
         public static MainActivity Activity { get; private set; }
         public static bool AlertAnswer { get; set; }
         public static string DataFolder => Environment.GetEnvironmentVariable("GRADSKOOKO_DATA");
@@ -38,8 +38,8 @@ namespace GradskoOko.Tests
         {
             var server = ServerApp.Create(new[] { "--urls", ServerApp.DefaultUrl });
             server.StartAsync().GetAwaiter().GetResult();
-            Store = server.Services.GetRequiredService<Store>();
-            Store.Output = TextWriter.Null;
+            Server = server.Services.GetRequiredService<Store>();
+            Server.Output = TextWriter.Null;
             ToastHost.ToastShown += message => { lock (ToastList) ToastList.Add(message); };
             FormsAppCompatActivity.AlertHandler = alert =>
             {
@@ -62,7 +62,7 @@ namespace GradskoOko.Tests
                 {
                     Environment.SetEnvironmentVariable(setting, null);
                 }
-                Store.SubsystemOverride = null;
+                Server.SubsystemOverride = null;
             }
             MainLoop.WaitIdle(Timeout);
             lock (ToastList) ToastList.Clear();

@@ -1,5 +1,6 @@
 using System.Linq;
 using TorviTix.GradskoOko.Mobile.Core.Interfaces;
+using TorviTix.GradskoOko.Mobile.Core.Interfaces.Infrastructure;
 using TorviTix.GradskoOko.Mobile.Core.Models.UI;
 using TorviTix.GradskoOko.Mobile.Core.ViewModels;
 using TorviTix.GradskoOko.Mobile.Core.Views;
@@ -174,7 +175,7 @@ namespace GradskoOko.Tests
             });
             Tap(registration.RegisterCommand);
             Until(() => Toasts.Length > 0, "a toast");
-            Assert.Contains("admin@gradskooko.hr", Store.Data.Users.Select(u => u.Email));
+            Assert.Contains("admin@gradskooko.hr", Server.Data.Users.Select(u => u.Email));
             Assert.IsType<RegistrationPage>(FormsAppCompatActivity.TopPage);
 
             Tap(registration.BackCommand);
@@ -213,9 +214,11 @@ namespace GradskoOko.Tests
             Toast("Korisnik s tom e-mail adresom ne postoji.");
             Assert.IsType<ForgotPasswordPage>(FormsAppCompatActivity.TopPage);
 
-            Run(() => forgot.Email = "gradjanin@gradskooko.hr");
+            var email = $"zaboravljeno{System.Guid.NewGuid():N}@example.com";
+            Resolve<IGradskoOkoApi>().Register(email, "pw", "Iva", "Ivić", "091", default).Wait();
+            Run(() => forgot.Email = email);
             Tap(forgot.OnChangePasswordCommand);
-            Toast("Nova lozinka je poslana na gradjanin@gradskooko.hr.");
+            Toast($"Nova lozinka je poslana na {email}.");
             On<LoginPage, LoginPageViewModel>();
         }
 
