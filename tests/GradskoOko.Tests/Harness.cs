@@ -11,6 +11,7 @@ using Prism;
 using Prism.Ioc;
 using TorviTix.GradskoOko.Mobile.Droid;
 using Xamarin.CommunityToolkit.Extensions;
+using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -94,16 +95,24 @@ namespace GradskoOko.Tests
         public static T Get<T>(Func<T> value) => MainLoop.Invoke(value);
 
         /// <summary>
-        /// Executes the command on the main loop, as a tap does, and lets the loop settle.
+        /// Executes the command on the main loop, as a tap does, waits for an async command to
+        /// finish, and lets the loop settle.
         /// </summary>
         public static void Tap(ICommand command, object parameter = null)
         {
-            MainLoop.Invoke(() => command.Execute(parameter));
+            if (command is IAsyncCommand asyncCommand)
+            {
+                Assert.True(MainLoop.InvokeAsync(asyncCommand.ExecuteAsync).Wait(Timeout), "the command did not finish");
+            }
+            else
+            {
+                MainLoop.Invoke(() => command.Execute(parameter));
+            }
             MainLoop.WaitIdle(Timeout);
         }
 
         public static void Until(Func<bool> condition, string what)
-            => Assert.True(MainLoop.WaitFor(condition, Timeout), $"timed out waiting for {what}");
+            => Assert.True(MainLoop.WaitFor(condition, Timeout), $"timed out waiting for {what}; toasts: {string.Join(" | ", Toasts)}");
 
         public static void Toast(string key)
         {

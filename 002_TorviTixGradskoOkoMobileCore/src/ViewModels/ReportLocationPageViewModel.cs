@@ -129,8 +129,9 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
                 // looks at the Report held from the previous visit.
                 if (Report?.Location?.Location == null)
                 {
-                    //locate the user automatically, when this page opens (automatic form location)
-                    LocateUser().FireAndForgetSafeAsync();
+                    //locate the user automatically, when this page opens (automatic form location);
+                    // queued, so it starts once the Report below is set and cannot write into null
+                    Xamarin.Forms.Device.BeginInvokeOnMainThread(() => LocateUser().FireAndForgetSafeAsync());
                 }
             }
 
