@@ -32,7 +32,7 @@ namespace GradskoOko.Tests
             return On<ReportPhotosPage, ReportPhotosPageViewModel>();
         }
 
-        public static void PutInGallery(string name = "slika.png")
+        private static void PutInGallery(string name = "slika.png")
             => File.WriteAllBytes(Path.Combine(DataFolder, "gallery", name), new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 });
 
         private static ReportLocationPageViewModel Located(ReportPhotosPageViewModel photos)

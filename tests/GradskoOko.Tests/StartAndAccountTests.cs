@@ -83,6 +83,21 @@ namespace GradskoOko.Tests
         }
 
         [Fact]
+        public void TheCitiesLoadAgainOnReconnect()
+        {
+            Start();
+            var activation = On<ActivationPage, ActivationPageViewModel>();
+            Until(() => Get(() => activation.Tenants?.Count > 0), "the cities");
+            System.Environment.SetEnvironmentVariable("GRADSKOOKO_OFFLINE", "1");
+            Until(() => !Resolve<IConnectivityService>().IsConnected(), "airplane mode");
+            System.Threading.Thread.Sleep(1500);
+            Run(() => activation.Tenants = null);
+
+            System.Environment.SetEnvironmentVariable("GRADSKOOKO_OFFLINE", null);
+            Until(() => Get(() => activation.Tenants?.Count) == 3, "the cities after the reconnect");
+        }
+
+        [Fact]
         public void ActivationMistakesShowTheirMessageAndStay()
         {
             Start();
