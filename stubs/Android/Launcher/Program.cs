@@ -70,6 +70,15 @@ namespace GradskoOko.Launcher
                 _activity.PerformCreate(new Bundle());
             });
             Settle(false);
+            // Like a screen, shows what loads later too (a list after its request).
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    Thread.Sleep(500);
+                    Settle(true);
+                }
+            }) { IsBackground = true }.Start();
             string line;
             while ((line = Console.ReadLine()) != null)
             {
