@@ -240,6 +240,23 @@ namespace GradskoOko.Tests
         }
 
         [Fact]
+        public void AFailedSolveShowsItsMessageAndStays()
+        {
+            var (list, ids) = ThreeReports();
+            Resolve<IConfigurationService>().HasCaseStatusPermit = true;
+            Tap(list.ItemSelectedCommand, Get(() => list.Cases.Single(c => c.Id == ids[0])));
+            Tap(On<SubjectPage, SubjectPageViewModel>().SolveCaseCommand);
+            var solve = On<SolvePage, SolvePageViewModel>();
+
+            Tap(solve.SolveReportCommand);
+            Until(() => Toasts.Length > 0, "the server's refusal");
+            Assert.IsType<SolvePage>(FormsAppCompatActivity.TopPage);
+            Assert.False(solve.IsBusy);
+            Tap(solve.TakePhotoCommand);
+            Assert.Single(Get(() => solve.Report.Photos));
+        }
+
+        [Fact]
         public void OnlyTheStatusPermitWhileOpenMaySolveOrReject()
         {
             Start();

@@ -183,7 +183,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
         }
         /// <summary>
         /// IsBusy is set by hand because the network check runs outside ExecuteIfNotUploading. It
-        /// is reset here only on the offline path.
+        /// is reset on the offline path and once the upload attempt ends.
         /// </summary>
         private async Task SolveReport()
         {
@@ -220,6 +220,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
                     isSuccessfullyUploaded = true;
                 }
             });
+            IsBusy = false;
 
             if (isSuccessfullyUploaded)
             {
