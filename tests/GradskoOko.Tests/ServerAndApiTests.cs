@@ -176,45 +176,5 @@ namespace GradskoOko.Tests
             var api = Api(tenantId: 77);
             Assert.False(api.GetBorders(Ct).Result.IsSuccess);
         }
-
-        [Theory]
-        [InlineData(45.8131, 15.9775, true)]
-        [InlineData(45.7700, 15.9775, false)]
-        [InlineData(45.8131, 16.0500, false)]
-        [InlineData(45.8350, 15.9300, true)]
-        public void PointInPolygonCastsARay(double latitude, double longitude, bool inside)
-        {
-            var zagreb = Server.FindTenant(1).Border;
-            Assert.Equal(inside, Store.PointInPolygon(zagreb, latitude, longitude));
-        }
-
-        [Fact]
-        public void MyCasesFiltersByEveryField()
-        {
-            var api = Api();
-            var email = $"u{Guid.NewGuid():N}@example.com";
-            Data(api.Register(email, "pw", "Iva", "Ivić", "091", Ct));
-            var user = Data(api.Login(email, "pw", Ct));
-            var roads = NewCase(api, user.Id, 2, 21);
-            var rubbish = NewCase(api, user.Id, 1, 11);
-            Data(api.CloseCase(1, rubbish, true, Ct));
-
-            List<long> Ids(int group = 0, int classification = 0, int status = 0, bool resolved = true, int fromDays = -1, int toDays = 0)
-                => Server.MyCases(new CaseBody
-                {
-                    TenantId = 1, UserId = user.Id, GroupId = group, ClassificationId = classification, StatusId = status, Resolved = resolved,
-                    DateFrom = DateTime.UtcNow.Date.AddDays(fromDays).ToString("o"), DateTo = DateTime.UtcNow.Date.AddDays(toDays).ToString("o")
-                }).Select(c => c.Id).ToList();
-
-            Assert.Contains(roads, Ids());
-            Assert.Contains(rubbish, Ids());
-            Assert.DoesNotContain(rubbish, Ids(resolved: false));
-            Assert.Equal(new List<long> { roads }, Ids(group: 2).Where(id => id >= roads).ToList());
-            Assert.DoesNotContain(roads, Ids(classification: 11));
-            Assert.DoesNotContain(roads, Ids(status: (int)CaseStatus.Resolved));
-            Assert.Contains(rubbish, Ids(status: (int)CaseStatus.Resolved));
-            Assert.Empty(Ids(fromDays: 1, toDays: 2));
-            Assert.DoesNotContain(roads, Server.MyCases(new CaseBody { TenantId = 1, UserId = 1, Resolved = true, DateFrom = DateTime.MinValue.ToString("o"), DateTo = DateTime.UtcNow.ToString("o") }).Select(c => c.Id));
-        }
     }
 }

@@ -180,7 +180,7 @@ namespace GradskoOko.Launcher
                     datePicker.Date = DateTime.ParseExact(words[2], "yyyy-MM-dd", CultureInfo.InvariantCulture);
                     break;
                 case "refresh" when Target() is RefreshView refreshView:
-                    refreshView.IsRefreshing = true;
+                    ((IElementController)refreshView).SetValueFromRenderer(RefreshView.IsRefreshingProperty, true);
                     break;
                 case "refresh" when Target() is ListView listView:
                     listView.BeginRefresh();
