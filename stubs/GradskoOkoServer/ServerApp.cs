@@ -60,24 +60,22 @@ public static class ServerApp
         {
             var tenant = store.FindTenant(b.TenantId);
             var s = store.Data.Subsystem;
-            return tenant == null
-                ? Fail("Nepoznat grad.")
-                : Results.Ok(new
-                {
-                    s.Id,
-                    TenantId = tenant.Id,
-                    SubsystemId = store.AnnouncedSubsystemId,
-                    tenant.ActivationCode,
-                    s.Subsytem,
-                    s.Name,
-                    s.Color,
-                    s.Email,
-                    s.LandingPage,
-                    s.MyCasesWebPage,
-                    s.Android,
-                    s.iOs,
-                    s.Message
-                });
+            return OkOr(tenant == null ? null : new
+            {
+                s.Id,
+                TenantId = tenant.Id,
+                SubsystemId = store.AnnouncedSubsystemId,
+                tenant.ActivationCode,
+                s.Subsytem,
+                s.Name,
+                s.Color,
+                s.Email,
+                s.LandingPage,
+                s.MyCasesWebPage,
+                s.Android,
+                s.iOs,
+                s.Message
+            }, "Nepoznat grad.");
         });
 
         // Lists from the seed
@@ -91,11 +89,7 @@ public static class ServerApp
         // Case
         app.MapPost("/Case/my-cases", (CaseBody b) => Results.Ok(store.MyCases(b).Select(c => CaseOut(store, c))));
         app.MapPost("/Case/user-cases-status", (CaseBody b) => Results.Ok(store.CountByStatus(b.TenantId, b.UserId)));
-        app.MapPost("/Case/case-details", (CaseBody b) =>
-        {
-            var found = store.FindCase(b.TenantId, b.CaseId);
-            return found == null ? Fail("Prijava ne postoji.") : Results.Ok(CaseOut(store, found));
-        });
+        app.MapPost("/Case/case-details", (CaseBody b) => OkOr(CaseOut(store, store.FindCase(b.TenantId, b.CaseId)), "Prijava ne postoji."));
         app.MapPost("/Case/new-case", (NewCaseBody b) =>
         {
             var created = store.NewCase(b, out var error);
@@ -133,10 +127,8 @@ public static class ServerApp
         app.MapPost("/Document/document-list", (CaseBody b) =>
             Results.Ok(store.Documents(b.TenantId, b.CaseId, b.File).Select(d => new { d.Id, d.Name })));
         app.MapPost("/Document/view-document", (DocumentBody b) =>
-        {
-            var document = store.FindDocument(b.TenantId, b.Image?.Id ?? 0);
-            return document == null ? Fail("Dokument ne postoji.") : Results.Ok(System.Text.Encoding.UTF8.GetBytes(document.Content ?? ""));
-        });
+            OkOr(store.FindDocument(b.TenantId, b.Image?.Id ?? 0) is { } document ? System.Text.Encoding.UTF8.GetBytes(document.Content ?? "") : null,
+                "Dokument ne postoji."));
 
         // Error
         app.MapPost("/Error/error", (ErrorBody b) =>
@@ -184,6 +176,10 @@ public static class ServerApp
     /// </summary>
     private static object CaseOut(Store store, CaseData c)
     {
+        if (c == null)
+        {
+            return null;
+        }
         var classification = c.ClassificationId is int id ? store.FindClassification(id) : null;
         return new
         {

@@ -7,8 +7,6 @@ namespace GradskoOkoServer;
 
 public class Store
 {
-    public const int ClassificationPermit = 1;
-    public const int AutoForwardingPermit = 2;
     public const int UpdateStatusPermit = 3;
 
     public static readonly JsonSerializerOptions JsonOptions = new(JsonSerializerDefaults.Web)
@@ -66,10 +64,9 @@ public class Store
         {
             return null;
         }
-        var tenant = tenantId == 0
+        return tenantId == 0
             ? Data.Tenants.FirstOrDefault(t => t.Id != 0 && SameCode(t.ActivationCode, code))
-            : FindTenant(tenantId);
-        return tenant != null && tenant.Id != 0 && SameCode(tenant.ActivationCode, code) ? tenant : null;
+            : FindTenant(tenantId) is { } tenant && SameCode(tenant.ActivationCode, code) ? tenant : null;
     }
 
     private static bool SameCode(string a, string b) => a != null && string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
@@ -284,7 +281,7 @@ public class Store
     {
         lock (_lock)
         {
-            var found = Data.Cases.FirstOrDefault(c => c.Id == caseId && c.TenantId == tenantId);
+            var found = FindCase(tenantId, caseId);
             if (found == null || IsClosed(found.StatusId))
             {
                 return false;
@@ -302,8 +299,8 @@ public class Store
     {
         lock (_lock)
         {
-            var found = Data.Cases.FirstOrDefault(c => c.Id == caseId && c.TenantId == tenantId);
-            var user = Data.Users.FirstOrDefault(u => u.Id == userId);
+            var found = FindCase(tenantId, caseId);
+            var user = FindUser(userId);
             if (found == null)
             {
                 return new(false, "Prijava ne postoji.");
@@ -320,9 +317,9 @@ public class Store
             found.Modified = DateTime.UtcNow;
             if (!string.IsNullOrWhiteSpace(comment))
             {
-                found.Comments.Add(new CommentData { Id = ++_lastCommentId, UserId = userId, StatusId = found.StatusId, Date = found.Modified, Comment = comment, Public = true });
+                AddPublicComment(found, userId, found.Modified, comment);
             }
-            found.Images.AddRange((images ?? []).Where(i => i != null && i.Length > 0));
+            AttachImages(found, images ?? []);
             return new(true, resolved ? "Prijava je riješena." : "Prijava je odbijena.");
         }
     }
@@ -368,16 +365,28 @@ public class Store
     #endregion
 
     #region Images, comments, documents
+    /// <summary>
+    /// Skips null and empty images; call under the lock.
+    /// </summary>
+    private static void AttachImages(CaseData found, IEnumerable<byte[]> images) =>
+        found.Images.AddRange(images.Where(i => i != null && i.Length > 0));
+
+    /// <summary>
+    /// A public comment at the case's current status; call under the lock.
+    /// </summary>
+    private void AddPublicComment(CaseData found, int userId, DateTime date, string text) =>
+        found.Comments.Add(new CommentData { Id = ++_lastCommentId, UserId = userId, StatusId = found.StatusId, Date = date, Comment = text, Public = true });
+
     public bool AddImages(int tenantId, long caseId, IEnumerable<byte[]> images)
     {
         lock (_lock)
         {
-            var found = Data.Cases.FirstOrDefault(c => c.Id == caseId && c.TenantId == tenantId);
+            var found = FindCase(tenantId, caseId);
             if (found == null || images == null)
             {
                 return false;
             }
-            found.Images.AddRange(images.Where(i => i != null && i.Length > 0));
+            AttachImages(found, images);
             return true;
         }
     }
@@ -389,7 +398,7 @@ public class Store
     {
         lock (_lock)
         {
-            return Data.Cases.FirstOrDefault(c => c.Id == caseId && c.TenantId == tenantId)?.Images.ToList();
+            return FindCase(tenantId, caseId)?.Images.ToList();
         }
     }
 
@@ -397,12 +406,12 @@ public class Store
     {
         lock (_lock)
         {
-            var found = Data.Cases.FirstOrDefault(c => c.Id == caseId && c.TenantId == tenantId);
-            if (found == null || string.IsNullOrWhiteSpace(text) || Data.Users.All(u => u.Id != userId))
+            var found = FindCase(tenantId, caseId);
+            if (found == null || string.IsNullOrWhiteSpace(text) || FindUser(userId) == null)
             {
                 return false;
             }
-            found.Comments.Add(new CommentData { Id = ++_lastCommentId, UserId = userId, StatusId = found.StatusId, Date = ParseUtc(date) ?? DateTime.UtcNow, Comment = text, Public = true });
+            AddPublicComment(found, userId, ParseUtc(date) ?? DateTime.UtcNow, text);
             return true;
         }
     }
@@ -414,7 +423,7 @@ public class Store
     {
         lock (_lock)
         {
-            return Data.Cases.FirstOrDefault(c => c.Id == caseId && c.TenantId == tenantId)?.Comments.OrderBy(c => c.Date).ToList();
+            return FindCase(tenantId, caseId)?.Comments.OrderBy(c => c.Date).ToList();
         }
     }
 
