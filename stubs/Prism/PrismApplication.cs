@@ -15,14 +15,13 @@ namespace Prism
     public abstract class PrismApplicationBase : Application
     {
         /// <summary>
-        /// Builds the container, registers Prism's services (navigation, event aggregator, the
-        /// container), then the platform's and the app's types, then calls OnInitialized.
+        /// Builds the container, registers Prism's services (navigation, event aggregator), then
+        /// the platform's and the app's types, then calls OnInitialized.
         /// </summary>
         protected PrismApplicationBase(IPlatformInitializer initializer = null)
         {
             PrismContainer = new PrismContainer();
             NavigationService = new PageNavigationService(this, PrismContainer, null);
-            PrismContainer.RegisterInstance<IContainerProvider>(PrismContainer);
             PrismContainer.RegisterInstance(NavigationService);
             PrismContainer.RegisterSingleton<IEventAggregator, EventAggregator>();
             initializer?.RegisterTypes(PrismContainer);

@@ -87,12 +87,8 @@ namespace Prism.Commands
                 throw new ArgumentException("The expression must name a property, as () => Property.");
             }
 
-            var ownerExpression = member.Expression;
-            var owner = ownerExpression is ConstantExpression constant
-                ? constant.Value
-                : Expression.Lambda<Func<object>>(Expression.Convert(ownerExpression, typeof(object))).Compile()();
-
-            if (!(owner is INotifyPropertyChanged notifier))
+            // () => Property in the view model compiles to a member of the constant this.
+            if (!((member.Expression as ConstantExpression)?.Value is INotifyPropertyChanged notifier))
             {
                 throw new ArgumentException($"{member.Member.Name} is not on an INotifyPropertyChanged object.");
             }

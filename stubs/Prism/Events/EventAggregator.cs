@@ -30,10 +30,6 @@ namespace Prism.Events
         }
     }
 
-    public sealed class SubscriptionToken
-    {
-    }
-
     /// <summary>
     /// Keeps subscribers by weak reference to their target (Prism's default), so a dropped view
     /// model stops receiving; static handlers are held strongly. Handlers run on the publisher's thread.
@@ -42,30 +38,12 @@ namespace Prism.Events
     {
         private readonly List<Subscription> _subscriptions = new List<Subscription>();
 
-        public void Unsubscribe(SubscriptionToken token)
-        {
-            lock (_subscriptions)
-            {
-                _subscriptions.RemoveAll(s => s.Token == token);
-            }
-        }
-
-        protected SubscriptionToken AddSubscription(Delegate action)
+        protected void AddSubscription(Delegate action)
         {
             var subscription = new Subscription(action ?? throw new ArgumentNullException(nameof(action)));
             lock (_subscriptions)
             {
                 _subscriptions.Add(subscription);
-            }
-
-            return subscription.Token;
-        }
-
-        protected void RemoveSubscription(Delegate action)
-        {
-            lock (_subscriptions)
-            {
-                _subscriptions.RemoveAll(s => s.Matches(action));
             }
         }
 
@@ -110,8 +88,6 @@ namespace Prism.Events
                 }
             }
 
-            public SubscriptionToken Token { get; } = new SubscriptionToken();
-
             public Delegate Handler()
             {
                 if (_strong != null)
@@ -122,26 +98,14 @@ namespace Prism.Events
                 var target = _target.Target;
                 return target == null ? null : _method.CreateDelegate(_type, target);
             }
-
-            public bool Matches(Delegate action)
-            {
-                return _strong != null
-                    ? _strong.Equals(action)
-                    : _method == action.Method && ReferenceEquals(_target.Target, action.Target);
-            }
         }
     }
 
     public class PubSubEvent<TPayload> : EventBase
     {
-        public SubscriptionToken Subscribe(Action<TPayload> action)
+        public void Subscribe(Action<TPayload> action)
         {
-            return AddSubscription(action);
-        }
-
-        public void Unsubscribe(Action<TPayload> action)
-        {
-            RemoveSubscription(action);
+            AddSubscription(action);
         }
 
         public void Publish(TPayload payload)
@@ -155,14 +119,9 @@ namespace Prism.Events
 
     public class PubSubEvent : EventBase
     {
-        public SubscriptionToken Subscribe(Action action)
+        public void Subscribe(Action action)
         {
-            return AddSubscription(action);
-        }
-
-        public void Unsubscribe(Action action)
-        {
-            RemoveSubscription(action);
+            AddSubscription(action);
         }
 
         public void Publish()

@@ -10,19 +10,12 @@ namespace Prism.Ioc
     {
         IContainerRegistry Register<TFrom, TTo>() where TTo : TFrom;
 
-        IContainerRegistry Register<T>();
-
         IContainerRegistry RegisterSingleton<TFrom, TTo>() where TTo : TFrom;
-
-        IContainerRegistry RegisterSingleton<T>();
 
         IContainerRegistry RegisterInstance<T>(T instance);
 
-        /// <summary>Makes the page reachable by name (the type's name unless given).</summary>
-        IContainerRegistry RegisterForNavigation<TView>(string name = null) where TView : Page;
-
-        /// <summary>As above, with the view model its autowiring uses.</summary>
-        IContainerRegistry RegisterForNavigation<TView, TViewModel>(string name = null) where TView : Page;
+        /// <summary>Makes the page reachable by its type's name.</summary>
+        IContainerRegistry RegisterForNavigation<TView>() where TView : Page;
     }
 
     public interface IContainerProvider
@@ -46,16 +39,10 @@ namespace Prism.Ioc
     {
         private readonly Dictionary<Type, Registration> _registrations = new Dictionary<Type, Registration>();
         private readonly Dictionary<string, Type> _pages = new Dictionary<string, Type>();
-        private readonly Dictionary<Type, Type> _viewModels = new Dictionary<Type, Type>();
 
         public IContainerRegistry Register<TFrom, TTo>() where TTo : TFrom
         {
             return Add(typeof(TFrom), new Registration { Type = typeof(TTo) });
-        }
-
-        public IContainerRegistry Register<T>()
-        {
-            return Add(typeof(T), new Registration { Type = typeof(T) });
         }
 
         public IContainerRegistry RegisterSingleton<TFrom, TTo>() where TTo : TFrom
@@ -63,26 +50,16 @@ namespace Prism.Ioc
             return Add(typeof(TFrom), new Registration { Type = typeof(TTo), IsSingleton = true });
         }
 
-        public IContainerRegistry RegisterSingleton<T>()
-        {
-            return Add(typeof(T), new Registration { Type = typeof(T), IsSingleton = true });
-        }
-
         public IContainerRegistry RegisterInstance<T>(T instance)
         {
             return Add(typeof(T), new Registration { Type = typeof(T), IsSingleton = true, Instance = instance });
         }
 
-        public IContainerRegistry RegisterForNavigation<TView>(string name = null) where TView : Page
+        /// <summary>The page itself needs no registration: as a concrete type it resolves transient.</summary>
+        public IContainerRegistry RegisterForNavigation<TView>() where TView : Page
         {
-            _pages[name ?? typeof(TView).Name] = typeof(TView);
-            return Register<TView>();
-        }
-
-        public IContainerRegistry RegisterForNavigation<TView, TViewModel>(string name = null) where TView : Page
-        {
-            _viewModels[typeof(TView)] = typeof(TViewModel);
-            return RegisterForNavigation<TView>(name);
+            _pages[typeof(TView).Name] = typeof(TView);
+            return this;
         }
 
         public object Resolve(Type type)
@@ -130,11 +107,6 @@ namespace Prism.Ioc
             return _pages.TryGetValue(name, out var type)
                 ? type
                 : throw new InvalidOperationException($"No page is registered for navigation as '{name}'.");
-        }
-
-        internal Type ViewModelType(Type viewType)
-        {
-            return _viewModels.TryGetValue(viewType, out var type) ? type : null;
         }
 
         private IContainerRegistry Add(Type from, Registration registration)

@@ -8,21 +8,13 @@ namespace Prism.Navigation
     public enum NavigationMode
     {
         Back,
-        New,
-        Forward,
-        Refresh
+        New
     }
 
     /// <summary>Key/value pairs; as in Prism a key may be added more than once, and lookups read the first.</summary>
     public interface INavigationParameters : IEnumerable<KeyValuePair<string, object>>
     {
-        object this[string key] { get; }
-
         void Add(string key, object value);
-
-        bool ContainsKey(string key);
-
-        T GetValue<T>(string key);
 
         bool TryGetValue<T>(string key, out T value);
     }
@@ -34,21 +26,9 @@ namespace Prism.Navigation
         /// <summary>Set by the navigation service; read through GetNavigationMode.</summary>
         internal NavigationMode? Mode { get; set; }
 
-        public object this[string key] => TryGetValue(key, out object value) ? value : null;
-
         public void Add(string key, object value)
         {
             _entries.Add(new KeyValuePair<string, object>(key ?? throw new ArgumentNullException(nameof(key)), value));
-        }
-
-        public bool ContainsKey(string key)
-        {
-            return _entries.Exists(e => e.Key == key);
-        }
-
-        public T GetValue<T>(string key)
-        {
-            return TryGetValue(key, out T value) ? value : default;
         }
 
         /// <summary>False when the key is missing or its value is not a T; a null value reads as found for reference types.</summary>

@@ -59,17 +59,12 @@ namespace Prism.Navigation
             return Run(() => GoBackToRoot(parameters ?? new NavigationParameters()));
         }
 
-        /// <summary>Calls the action on the page's view model, and on the page when it implements T too.</summary>
+        /// <summary>Calls the action on the page's view model (no GradskoOko page implements these interfaces itself).</summary>
         internal static void Invoke<T>(Page page, Action<T> action) where T : class
         {
             if (page.BindingContext is T viewModel)
             {
                 action(viewModel);
-            }
-
-            if (page is T view && !ReferenceEquals(page, page.BindingContext))
-            {
-                action(view);
             }
         }
 
