@@ -7,6 +7,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
+using Xamarin.Essentials;
 
 namespace Plugin.Media
 {
@@ -36,29 +37,18 @@ namespace Plugin.Media
 
         public bool IsPickPhotoSupported => true;
 
-        private static string DataFolder
-        {
-            get
-            {
-                string folder = Environment.GetEnvironmentVariable("GRADSKOOKO_DATA");
-                return string.IsNullOrEmpty(folder)
-                    ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".gradskooko")
-                    : folder;
-            }
-        }
-
         private static string GalleryFolder
         {
             get
             {
                 string folder = Environment.GetEnvironmentVariable("GRADSKOOKO_GALLERY");
-                return string.IsNullOrEmpty(folder) ? Path.Combine(DataFolder, "gallery") : folder;
+                return string.IsNullOrEmpty(folder) ? DeviceData.PathOf("gallery") : folder;
             }
         }
 
         public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options) => Task.Run(() =>
         {
-            ThrowIfRefused("Camera");
+            ThrowIfRefused(nameof(Permissions.Camera));
             string path = NewCachePath(".png");
             File.WriteAllBytes(path, CreatePng());
             return new MediaFile(path);
@@ -70,7 +60,7 @@ namespace Plugin.Media
         /// </summary>
         public Task<MediaFile> PickPhotoAsync(PickMediaOptions options = null) => Task.Run(() =>
         {
-            ThrowIfRefused("Photos");
+            ThrowIfRefused(nameof(Permissions.Photos));
             var gallery = new DirectoryInfo(GalleryFolder);
             FileInfo picked = gallery.Exists
                 ? gallery.EnumerateFiles()
@@ -91,10 +81,7 @@ namespace Plugin.Media
 
         private static void ThrowIfRefused(string permission)
         {
-            bool refused = (Environment.GetEnvironmentVariable("GRADSKOOKO_DENY") ?? "")
-                .Split(',')
-                .Any(name => string.Equals(name.Trim(), permission, StringComparison.OrdinalIgnoreCase));
-            if (refused)
+            if (Permissions.IsRefused(permission))
             {
                 throw new MediaPermissionException(permission);
             }
@@ -102,7 +89,7 @@ namespace Plugin.Media
 
         private static string NewCachePath(string extension)
         {
-            string cache = Path.Combine(DataFolder, "cache");
+            string cache = DeviceData.PathOf("cache");
             Directory.CreateDirectory(cache);
             return Path.Combine(cache, $"IMG_{DateTime.Now:yyyyMMdd_HHmmss}_{Guid.NewGuid():N}{extension}");
         }

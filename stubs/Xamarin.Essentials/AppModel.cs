@@ -8,6 +8,9 @@ namespace Xamarin.Essentials
 {
     public static class Launcher
     {
+        /// <summary>
+        /// Prints "OPEN URL: &lt;uri&gt;" to standard output; a string that is not a URI throws.
+        /// </summary>
         public static Task OpenAsync(string uri)
         {
             if (uri == null)
@@ -15,20 +18,8 @@ namespace Xamarin.Essentials
                 throw new ArgumentNullException(nameof(uri));
             }
 
-            return OpenAsync(new Uri(uri));
-        }
-
-        /// <summary>
-        /// Prints "OPEN URL: &lt;uri&gt;" to standard output.
-        /// </summary>
-        public static Task OpenAsync(Uri uri)
-        {
-            if (uri == null)
-            {
-                throw new ArgumentNullException(nameof(uri));
-            }
-
-            Console.Out.WriteLine($"OPEN URL: {uri.OriginalString}");
+            var parsed = new Uri(uri);
+            Console.Out.WriteLine($"OPEN URL: {parsed.OriginalString}");
             return Task.CompletedTask;
         }
     }

@@ -2,7 +2,6 @@
 // mode, read from GRADSKOOKO_OFFLINE or the file "offline" in the data folder. Only the members
 // GradskoOko calls.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 
@@ -17,26 +16,8 @@ namespace Xamarin.Essentials
         Internet = 4
     }
 
-    public enum ConnectionProfile
-    {
-        Unknown = 0,
-        Bluetooth = 1,
-        Cellular = 2,
-        Ethernet = 3,
-        WiFi = 4
-    }
-
     public class ConnectivityChangedEventArgs : EventArgs
     {
-        public ConnectivityChangedEventArgs(NetworkAccess access, IEnumerable<ConnectionProfile> connectionProfiles)
-        {
-            NetworkAccess = access;
-            ConnectionProfiles = connectionProfiles;
-        }
-
-        public NetworkAccess NetworkAccess { get; }
-
-        public IEnumerable<ConnectionProfile> ConnectionProfiles { get; }
     }
 
     public static class Connectivity
@@ -111,8 +92,7 @@ namespace Xamarin.Essentials
 
             try
             {
-                var profiles = access == NetworkAccess.Internet ? new[] { ConnectionProfile.WiFi } : new ConnectionProfile[0];
-                handler?.Invoke(null, new ConnectivityChangedEventArgs(access, profiles));
+                handler?.Invoke(null, new ConnectivityChangedEventArgs());
             }
             finally
             {

@@ -99,29 +99,6 @@ namespace Xamarin.Essentials
             }
         }
 
-        public bool ContainsKey(string key)
-        {
-            lock (_lock)
-            {
-                return Load().ContainsKey(key);
-            }
-        }
-
-        public bool Remove(string key)
-        {
-            lock (_lock)
-            {
-                JObject data = Load();
-                if (!data.Remove(key))
-                {
-                    return false;
-                }
-
-                Save(data);
-                return true;
-            }
-        }
-
         public void Clear()
         {
             lock (_lock)

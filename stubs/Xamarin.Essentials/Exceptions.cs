@@ -13,28 +13,6 @@ namespace Xamarin.Essentials
             : base(message)
         {
         }
-
-        public FeatureNotEnabledException(string message, Exception innerException)
-            : base(message, innerException)
-        {
-        }
-    }
-
-    public class FeatureNotSupportedException : NotSupportedException
-    {
-        public FeatureNotSupportedException()
-        {
-        }
-
-        public FeatureNotSupportedException(string message)
-            : base(message)
-        {
-        }
-
-        public FeatureNotSupportedException(string message, Exception innerException)
-            : base(message, innerException)
-        {
-        }
     }
 
     public class PermissionException : UnauthorizedAccessException

@@ -13,10 +13,6 @@ namespace Xamarin.Essentials
     {
         private static readonly JsonFileStore _store = new JsonFileStore("preferences.json");
 
-        public static bool ContainsKey(string key) => _store.ContainsKey(key);
-
-        public static void Remove(string key) => _store.Remove(key);
-
         public static void Clear() => _store.Clear();
 
         public static string Get(string key, string defaultValue) => _store.Get(key, defaultValue);
@@ -24,8 +20,6 @@ namespace Xamarin.Essentials
         public static bool Get(string key, bool defaultValue) => _store.Get(key, defaultValue);
 
         public static int Get(string key, int defaultValue) => _store.Get(key, defaultValue);
-
-        public static long Get(string key, long defaultValue) => _store.Get(key, defaultValue);
 
         public static double Get(string key, double defaultValue) => _store.Get(key, defaultValue);
 
@@ -37,8 +31,6 @@ namespace Xamarin.Essentials
         public static void Set(string key, bool value) => _store.Set(key, value);
 
         public static void Set(string key, int value) => _store.Set(key, value);
-
-        public static void Set(string key, long value) => _store.Set(key, value);
 
         public static void Set(string key, double value) => _store.Set(key, value);
     }
@@ -69,8 +61,6 @@ namespace Xamarin.Essentials
             _store.Set(key, Convert.ToBase64String(Encoding.UTF8.GetBytes(value)));
             return true;
         });
-
-        public static bool Remove(string key) => _store.Remove(key);
 
         public static void RemoveAll() => _store.Clear();
     }
