@@ -23,8 +23,6 @@ namespace Xamarin.Forms
         /// </summary>
         public static global::Android.Content.Context Context { get; private set; }
 
-        public static bool IsInitialized { get; private set; }
-
         public static void Init(global::Android.Content.Context activity, global::Android.OS.Bundle bundle)
         {
             Context = activity;
@@ -37,9 +35,8 @@ namespace Xamarin.Forms
                 Device.SetFlags(Device.Flags ?? Array.Empty<string>());
                 DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
                 FormsAppCompatActivity.SubscribeAlerts();
+                RegisterEffects();
             }
-            RegisterEffects();
-            IsInitialized = true;
         }
 
         /// Registers every [ExportEffect] of the loaded assemblies under their [ResolutionGroupName].

@@ -22,11 +22,6 @@ namespace Xamarin.Forms.Platform.Android
             _thread.Start();
         }
 
-        /// <summary>
-        /// Raised on the loop for an exception a work item did not handle (Android would crash).
-        /// </summary>
-        public static event Action<Exception> UnhandledException;
-
         public static bool IsMainThread => Thread.CurrentThread == _thread;
 
         /// Runs after every work item, on the loop (the platform's page tracking).
@@ -132,7 +127,6 @@ namespace Xamarin.Forms.Platform.Android
                 catch (Exception e)
                 {
                     Console.Error.WriteLine($"UNHANDLED on main loop: {e}");
-                    UnhandledException?.Invoke(e);
                 }
                 Interlocked.Exchange(ref _lastDoneMs, _clock.ElapsedMilliseconds);
                 Interlocked.Decrement(ref _pending);

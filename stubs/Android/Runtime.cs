@@ -19,17 +19,7 @@ namespace Android.Content.PM
     public enum ConfigChanges
     {
         Orientation = 0x80,
-        ScreenLayout = 0x100,
-        UiMode = 0x200,
-        ScreenSize = 0x400,
-        SmallestScreenSize = 0x800
-    }
-
-    public enum ScreenOrientation
-    {
-        Unspecified = -1,
-        Landscape = 0,
-        Portrait = 1
+        ScreenSize = 0x400
     }
 }
 
@@ -38,10 +28,6 @@ namespace Android.Util
     public class DisplayMetrics
     {
         public float Density { get; internal set; }
-
-        public int WidthPixels { get; internal set; }
-
-        public int HeightPixels { get; internal set; }
     }
 }
 
@@ -56,7 +42,7 @@ namespace Android.Content.Res
             ["android:dimen/action_bar_default_height"] = (0x01050001, 154)
         };
 
-        public Util.DisplayMetrics DisplayMetrics { get; } = new Util.DisplayMetrics { Density = 2.75f, WidthPixels = 1080, HeightPixels = 2340 };
+        public Util.DisplayMetrics DisplayMetrics { get; } = new Util.DisplayMetrics { Density = 2.75f };
 
         /// <summary>
         /// 0 when the resource does not exist, as on Android.
@@ -125,13 +111,9 @@ namespace Android.App
 
         public string Theme { get; set; }
 
-        public string Icon { get; set; }
-
         public bool MainLauncher { get; set; }
 
         public ConfigChanges ConfigurationChanges { get; set; }
-
-        public ScreenOrientation ScreenOrientation { get; set; }
     }
 
     public class Activity : Context

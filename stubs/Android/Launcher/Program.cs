@@ -23,7 +23,6 @@ namespace GradskoOko.Launcher
     internal static class Program
     {
         private const string Help = "commands: tap N | type N text | pick N index | date N yyyy-MM-dd | refresh N | map LAT LON | back | show | quit";
-        private static readonly object _out = new object();
         private static readonly object _printGate = new object();
         private static readonly SemaphoreSlim _alertGate = new SemaphoreSlim(1);
         private static readonly List<object> _targets = new List<object>();
@@ -111,13 +110,7 @@ namespace GradskoOko.Launcher
             return 0;
         }
 
-        private static void Say(string text)
-        {
-            lock (_out)
-            {
-                Console.WriteLine(text);
-            }
-        }
+        private static void Say(string text) => Console.WriteLine(text);
 
         /// Waits for the app to settle, then prints the page on top if it changed: after a
         /// navigation, or after a command when what shows differs from the last print.
@@ -279,15 +272,10 @@ namespace GradskoOko.Launcher
             {
                 return;
             }
-            string Number(object target)
-            {
-                _targets.Add(target);
-                return $"[{_targets.Count}]";
-            }
             switch (element)
             {
-                case Label label when !inTap && Tapper(label) == null && !string.IsNullOrWhiteSpace(label.FormattedText?.ToString() ?? label.Text):
-                    text.AppendLine($"{indent}{label.FormattedText?.ToString() ?? label.Text}");
+                case Label label when !inTap && Tapper(label) == null && !string.IsNullOrWhiteSpace(Text(label)):
+                    text.AppendLine($"{indent}{Text(label)}");
                     break;
                 case Entry or Editor:
                     var input = (InputView)element;
@@ -326,7 +314,7 @@ namespace GradskoOko.Launcher
                     text.AppendLine($"{indent}{Number(image)} image: {Source(image.Source)}");
                     break;
                 case View view when Tapper(view) != null:
-                    var labels = Enumerable.Prepend(((IElementController)view).Descendants(), view).OfType<Label>().Where(l => Shown(l, view)).Select(l => l.FormattedText?.ToString() ?? l.Text);
+                    var labels = Enumerable.Prepend(((IElementController)view).Descendants(), view).OfType<Label>().Where(l => Shown(l, view)).Select(Text);
                     text.AppendLine($"{indent}{Number(view)} tap: {string.Join(" · ", labels.Where(l => !string.IsNullOrWhiteSpace(l)))}");
                     inTap = true;
                     break;
@@ -346,7 +334,7 @@ namespace GradskoOko.Launcher
             }
             else if (element is ItemsView itemsView)
             {
-                WalkItems(itemsView, text, indent, Number);
+                WalkItems(itemsView, text, indent);
             }
             else
             {
@@ -357,9 +345,17 @@ namespace GradskoOko.Launcher
             }
         }
 
+        private static string Number(object target)
+        {
+            _targets.Add(target);
+            return $"[{_targets.Count}]";
+        }
+
+        private static string Text(Label label) => label.FormattedText?.ToString() ?? label.Text;
+
         /// Builds each item's view from the ItemTemplate with the item as BindingContext, as the
         /// platform's renderer does.
-        private static void WalkItems(ItemsView itemsView, StringBuilder text, string indent, Func<object, string> number)
+        private static void WalkItems(ItemsView itemsView, StringBuilder text, string indent)
         {
             var items = itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
             var isEmpty = items.Count == 0;
@@ -381,7 +377,7 @@ namespace GradskoOko.Launcher
                 itemsView.AddLogicalChild(view);
                 _itemViews.Add((itemsView, view));
                 var selected = selectable != null && (selectable.SelectedItem == data || selectable.SelectedItems.Contains(data));
-                var head = selectable != null && !isEmpty ? number(new Item { Owner = itemsView, Data = data, Index = i }) : " ";
+                var head = selectable != null && !isEmpty ? Number(new Item { Owner = itemsView, Data = data, Index = i }) : " ";
                 text.AppendLine($"{indent}{head} {(isEmpty ? "(empty)" : "item")}{(selected ? " (selected)" : "")}:");
                 Walk(view, text, indent + "    ", false);
             }
