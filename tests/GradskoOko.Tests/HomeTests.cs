@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using TorviTix.GradskoOko.Mobile.Core.Extensions;
 using TorviTix.GradskoOko.Mobile.Core.Interfaces;
 using TorviTix.GradskoOko.Mobile.Core.ViewModels;
 using TorviTix.GradskoOko.Mobile.Core.Views;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using TorviTix.GradskoOko.Mobile.Core.Interfaces;
 using TorviTix.GradskoOko.Mobile.Core.Interfaces.Infrastructure;
 using TorviTix.GradskoOko.Mobile.Core.Interfaces.VM;
@@ -198,13 +197,12 @@ namespace GradskoOko.Tests
         public void TheAdministratorRejectsOneCaseAndSolvesAnotherWithAPhotoAndAComment()
         {
             Start();
+            var login = Activate("Zagreb");
             var api = Resolve<IGradskoOkoApi>();
-            Resolve<IConfigurationService>().TenantId = 1;
             long New(string subject) => api.NewCase(1, 12, 1, 1, 1, subject, "Opis", 45.81, 15.98, "Ilica", "10", "Zagreb", "10000", default, default).Result.Data;
             var rejected = New($"Za odbiti {Guid.NewGuid():N}");
             var solved = New($"Za riješiti {Guid.NewGuid():N}");
-            Start();
-            Tap(LogIn(Activate("Zagreb")).ListReportsCommand);
+            Tap(LogIn(login).ListReportsCommand);
             var list = On<SubjectListPage, SubjectListPageViewModel>();
             Until(() => Get(() => list.Cases?.Any(c => c.Id == solved)) == true, "the new cases");
 

@@ -4,13 +4,11 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using GradskoOkoServer;
 using TorviTix.GradskoOko.Mobile.Core.Interfaces;
 using TorviTix.GradskoOko.Mobile.Core.Interfaces.Infrastructure;
 using TorviTix.GradskoOko.Mobile.Core.Models.Api;
 using TorviTix.GradskoOko.Mobile.Core.Models.Enum;
 using Xunit;
-using CaseStatus = TorviTix.GradskoOko.Mobile.Core.Models.Enum.CaseStatus;
 using static GradskoOko.Tests.Harness;
 
 namespace GradskoOko.Tests
@@ -168,12 +166,11 @@ namespace GradskoOko.Tests
         [Fact]
         public void ANetworkFailureIsAnAnswerNotAnException()
         {
-            Start();
+            var api = Api(tenantId: 77);
             var response = Resolve<IApiService>().Post<object, object>("Nema", "servera", new { }, Ct).Result;
             Assert.False(response.IsSuccess);
             Assert.Equal(System.Net.HttpStatusCode.NotFound, response.StatusCode);
 
-            var api = Api(tenantId: 77);
             Assert.False(api.GetBorders(Ct).Result.IsSuccess);
         }
     }

@@ -4,7 +4,6 @@ using TorviTix.GradskoOko.Mobile.Core.Interfaces.Infrastructure;
 using TorviTix.GradskoOko.Mobile.Core.Models.UI;
 using TorviTix.GradskoOko.Mobile.Core.ViewModels;
 using TorviTix.GradskoOko.Mobile.Core.Views;
-using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
 using static GradskoOko.Tests.Harness;
@@ -18,8 +17,8 @@ namespace GradskoOko.Tests
     public class StartAndAccountTests
     {
         /// <summary>
-        /// Activates the city at the given index of the picker (its own code, or the Id 0 entry
-        /// with a typed code) and returns the login page's view model.
+        /// Activates the named city of the picker (its own code, or the Id 0 entry with a typed
+        /// code) and returns the login page's view model.
         /// </summary>
         public static LoginPageViewModel Activate(string city, string code = null)
         {
@@ -90,7 +89,7 @@ namespace GradskoOko.Tests
             Until(() => Get(() => activation.Tenants?.Count > 0), "the cities");
             System.Environment.SetEnvironmentVariable("GRADSKOOKO_OFFLINE", "1");
             Until(() => !Resolve<IConnectivityService>().IsConnected(), "airplane mode");
-            System.Threading.Thread.Sleep(1500);
+            Until(() => Get(() => !activation.IsOnline), "the offline event");
             Run(() => activation.Tenants = null);
 
             System.Environment.SetEnvironmentVariable("GRADSKOOKO_OFFLINE", null);
