@@ -216,12 +216,9 @@ public class UserBody
     public UserData User { get; set; }
 }
 
-/// <summary>
-/// The app spells the tenant "tenandId" here.
-/// </summary>
 public class PermitBody
 {
-    public int TenandId { get; set; }
+    public int TenantId { get; set; }
     public int UserId { get; set; }
     public int PermissionId { get; set; }
 }

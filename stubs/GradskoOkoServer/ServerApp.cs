@@ -28,7 +28,7 @@ public static class ServerApp
         return app;
     }
 
-    private static IResult Fail(string text, int status = StatusCodes.Status404NotFound) => Results.Text(text, statusCode: status);
+    private static IResult Fail(string text) => Results.Text(text, statusCode: StatusCodes.Status404NotFound);
 
     private static IResult OkOr<T>(T value, string missing) => value == null ? Fail(missing) : Results.Ok(value);
 
@@ -80,7 +80,9 @@ public static class ServerApp
 
         // Lists from the seed
         app.MapPost("/Status/status-list", (CaseBody b) => Results.Ok(store.Data.Statuses));
-        app.MapPost("/Permit/permits", (PermitBody b) => OkOr(store.Permits(b.UserId, b.PermissionId), "Nepoznat korisnik."));
+        app.MapPost("/Permit/permits", (PermitBody b) => store.FindTenant(b.TenantId) is { Id: > 0 }
+            ? OkOr(store.Permits(b.UserId, b.PermissionId), "Nepoznat korisnik.")
+            : Fail("Nepoznat grad."));
         app.MapPost("/Group/group-list", (CaseBody b) => Results.Ok(store.Data.Groups.Select(g => new { g.Id, g.Name, g.Remark })));
         app.MapPost("/Classification/classification-list", (CaseBody b) =>
             Results.Ok(store.FindGroup(b.GroupId)?.Classifications ?? []));
@@ -93,7 +95,11 @@ public static class ServerApp
         app.MapPost("/Case/new-case", (NewCaseBody b) =>
         {
             var created = store.NewCase(b, out var error);
-            return created == null ? Fail(error, StatusCodes.Status400BadRequest) : Results.Ok(created.Id);
+            if (created == null)
+            {
+                store.Print($"NEW CASE REFUSED: {error}");
+            }
+            return Results.Ok(created?.Id ?? -1);
         });
         app.MapPost("/Case/assign-case", (CaseBody b) => Results.Ok(store.AssignCase(b.TenantId, b.CaseId)));
         app.MapPost("/Case/close-case", (CaseBody b) => Results.Ok(store.CloseCase(b.TenantId, b.CaseId, b.UserId, b.Resolved, null, null)));

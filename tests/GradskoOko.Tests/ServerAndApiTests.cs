@@ -123,6 +123,10 @@ namespace GradskoOko.Tests
             Assert.Equal("Riješeno", Data(api.CommentList(solved, Ct)).Last().Comment);
             Assert.Single(Data(api.ImageList(solved, Ct)));
             Assert.True(Data(api.GetCaseStatus(1, Ct)).Resolved >= 1);
+
+            // The server refuses a classification of another group with -1.
+            Assert.False(api.NewCase(1, 21, 1, 1, 1, "Rupa", "Opis", 45.81, 15.98, "Ilica", "10", "Zagreb", "10000", ClientDevice.Android, Ct).Result.IsSuccess);
+            Assert.False(api.NewCase(new NewCaseRequestDTO { TenantId = 1, UserId = 1, GroupId = 1, ClassificationId = 21, Subject = "Rupa" }, Ct).Result.IsSuccess);
         }
 
         [Fact]

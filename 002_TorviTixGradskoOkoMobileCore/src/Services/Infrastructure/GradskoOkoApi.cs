@@ -551,7 +551,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.Infrastructure
         {
             var input = new
             {
-                tenandId = _configurationService.TenantId,
+                tenantId = _configurationService.TenantId,
                 userId,
                 permissionId
             };
@@ -686,8 +686,9 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.Infrastructure
             };
             var response = await _apiService.Post<NewCaseRequestDTO, object>(Service.Case.ServiceName, Service.Case.Resource.NewCase, input, ct: ct);
 
-            // The server reports rejection as -1. Other values are taken as the new case id.
-            if (!response.IsSuccess || (response.Data is int result && result == -1))
+            // The server reports rejection as -1, which Json.NET reads as a long. Other values are
+            // taken as the new case id.
+            if (!response.IsSuccess || (response.Data is long result && result == -1))
             {
                 return new ApiResponse<long>()
                 {
@@ -711,7 +712,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.Infrastructure
         {
             var response = await _apiService.Post<NewCaseRequestDTO, object>(Service.Case.ServiceName, Service.Case.Resource.NewCase, payload, ct: ct);
 
-            if (!response.IsSuccess || (response.Data is int result && result == -1))
+            if (!response.IsSuccess || (response.Data is long result && result == -1))
             {
                 return new ApiResponse<long>()
                 {
@@ -747,7 +748,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.Infrastructure
             return new ApiResponse<bool>()
             {
                 IsSuccess = true,
-                Data = (bool)response.Data
+                Data = response.Data as bool? ?? true
             };
         }
 
@@ -905,7 +906,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.Infrastructure
             return new ApiResponse<bool>()
             {
                 IsSuccess = true,
-                Data = (bool)response.Data
+                Data = response.Data as bool? ?? true
             };
         }
         #endregion
@@ -942,7 +943,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.Infrastructure
             return new ApiResponse<bool>()
             {
                 IsSuccess = true,
-                Data = (bool)response.Data
+                Data = response.Data as bool? ?? true
             };
         }
 
