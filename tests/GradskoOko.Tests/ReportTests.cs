@@ -241,6 +241,31 @@ namespace GradskoOko.Tests
             Assert.Null(sent.ClassificationId);
         }
 
+        [Fact]
+        public void AFailedPhotoUploadIsShownAndTheCaseIsNotForwarded()
+        {
+            var photos = OpenReport("Split");
+            Resolve<IConfigurationService>().HasClassificationPermit = false;
+            // Larger than the server takes in one request.
+            File.WriteAllBytes(Path.Combine(DataFolder, "gallery", "velika.jpg"), new byte[24_000_000]);
+            Tap(photos.PickPhotoCommand);
+            Tap(photos.NextStepCommand);
+
+            var details = On<ReportDetailsPage, ReportDetailsPageViewModel>();
+            Until(() => Get(() => details.Report.Details.Objects.Count) > 0, "the objects");
+            var subject = $"Velika {Guid.NewGuid():N}";
+            FillDetails(subject);
+            Run(() =>
+            {
+                details.SelectedObject = details.Report.Details.Objects.First();
+                details.IsAutoForwarded = true;
+            });
+            Tap(details.SendReportCommand);
+            Toast("uploading_images_error");
+            Assert.IsType<ReportDetailsPage>(FormsAppCompatActivity.TopPage);
+            Assert.Equal((int)CaseStatus.New, Server.Data.Cases.Single(c => c.Subject == subject).StatusId);
+        }
+
         [Theory]
         [InlineData(false, 0, 1, "a", "b", "objekt_nije_naveden")]
         [InlineData(true, 0, 0, "a", "b", "grupa_nije_navedena")]

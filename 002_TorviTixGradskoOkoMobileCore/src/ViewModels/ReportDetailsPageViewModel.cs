@@ -43,8 +43,8 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
             set
             {
                 // Unhook the old Details before swapping, so a replaced report no longer triggers
-                // classification loads for this page.
-                if (_report != null && _report.Details != null)
+                // classification loads for this page. The same report set again keeps its handler.
+                if (_report != null && _report != value && _report.Details != null)
                 {
                     _report.Details.PropertyChanged -= Details_PropertyChanged;
                 }
@@ -262,6 +262,11 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
 
                     // Fetch Tenant Objects
                     var tenantObjects = await _reportDetailsPageVMService.FetchTenantObjects().ConfigureAwait(false);
+                    if (!tenantObjects.IsSuccess)
+                    {
+                        DisplayToastSafe(tenantObjects.ErrorMessage);
+                        return;
+                    }
                     Report.Details.Objects = tenantObjects.Data.ToList();
                     SelectedObject = Report.Details.Objects.FirstOrDefault(gradskoOkoObject => gradskoOkoObject.Id == Report.Details.SelectedObjectId);
                 }
@@ -285,9 +290,8 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
             if (!parameters.TryGetValue("Report", out Report receivedReport))
             {
                 DisplayToastSafe(GenericErrorMessage);
+                return;
             }
-            // Report is assigned even when the lookup failed, so receivedReport can be null here
-            // and the classification lookup below relies on it being present.
             Report = receivedReport;
 
             // This line must be here because of the prefilled group.
@@ -310,8 +314,11 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
         {
             base.Destroy();
             // Unhooking here stops a destroyed view model from still reacting to changes in the
-            // shared Details object.
-            _report.Details.PropertyChanged -= Details_PropertyChanged;
+            // shared Details object. Without a report received there is nothing to unhook.
+            if (_report?.Details != null)
+            {
+                _report.Details.PropertyChanged -= Details_PropertyChanged;
+            }
         }
 
         private async Task SendReport()
@@ -409,6 +416,12 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
                     return;
                 }
                 Report.Details.Classifications = classifications.Data.ToList();
+                // A classification of another group is dropped, so it is never sent with this one.
+                if (Report.Details.Classifications.All(classification => classification.Id != SelectedClassification?.Id))
+                {
+                    SetProperty(ref _selectedClassification, null, nameof(SelectedClassification));
+                    Report.Details.SelectedClassificationId = 0;
+                }
                 ClassificationTitle = ChooseClassificationMessage;
 
                 // Force the view to hide the classification picker if there are no classifications

@@ -138,6 +138,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
             if (!parameters.TryGetValue("Report", out Report report))
             {
                 DisplayToastSafe(GenericErrorMessage);
+                return;
             }
 
             Report = report;

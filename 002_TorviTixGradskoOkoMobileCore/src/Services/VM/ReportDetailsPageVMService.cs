@@ -119,9 +119,8 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.VM
             var createdCaseId = reportIdApiResponse.Data;
             var uploadPhotosResponse = await UploadPhotosToReport(report.Photos, createdCaseId, progressCallback);
             
-            // Photo upload failure is not checked before forwarding: with auto-forward on, a
-            // failed upload is dropped and only the assignment result is returned.
-            if (!isAutoForwarded)
+            // A failed upload is returned before any forwarding.
+            if (!isAutoForwarded || !uploadPhotosResponse.IsSuccess)
                 return uploadPhotosResponse;
 
             return await AssignReport(createdCaseId);
