@@ -25,8 +25,8 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
         private readonly IFilterPageVMService _vmService;
         private CancellationTokenSource _ct;
         /// <summary>
-        /// The close command restores this form. LoadData captures it before replacing the working
-        /// form.
+        /// The close command restores this form. LoadData keeps a copy of the incoming form, so
+        /// edits to the working form never reach it.
         /// </summary>
         private FilterForm _oldFilterForm;
 
@@ -156,7 +156,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
             {
                 if (parameters.TryGetValue<FilterForm>("Filter", out var filter) && filter is not null)
                 {
-                    _oldFilterForm = FilterForm;
+                    _oldFilterForm = filter.GetCopy();
                     FilterForm = filter;
                 }
                 else
@@ -252,8 +252,8 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
             // Id.
             var selected = FilterForm.Classification;
             var classResponse = await _vmService.GetClassifications(FilterForm?.Group?.Id ?? 0, _ct.Token);
-            // An empty array keeps the previous classifications and only shows a toast.
-            if (classResponse.Data?.Length == 0)
+            // A failure or an empty array keeps the previous classifications and only shows a toast.
+            if (!(classResponse.Data?.Length > 0))
             {
                 DisplayToastSafe(Strings.StringDictionary["nije_moguce_dohvatiti_klasifikacije"], 3000);
             }

@@ -112,9 +112,11 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
         public override void OnNavigatedFrom(INavigationParameters parameters)
         {
             base.OnNavigatedFrom(parameters);
-            // _cts is not set to null, so RegenerateCancellationTokenSource disposes it again
-            // later. A repeated Dispose is allowed.
+            // Stops the running check; OnNavigatedTo starts a new one on return. _cts is set to
+            // null, so a second leave without a return has nothing disposed to cancel.
+            _cts?.Cancel();
             _cts?.Dispose();
+            _cts = null;
         }
 
         private void CheckAppDownload(bool forceCheck = false)
