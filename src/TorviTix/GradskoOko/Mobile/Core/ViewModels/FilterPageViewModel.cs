@@ -19,10 +19,10 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
     /// </summary>
     public class FilterPageViewModel : ViewModelBase
     {
+        private readonly IFilterPageVMService _vmService;
         /// <summary>
         /// Its token is passed to every service call on this page.
         /// </summary>
-        private readonly IFilterPageVMService _vmService;
         private CancellationTokenSource _ct;
         /// <summary>
         /// The close command restores this form. LoadData keeps a copy of the incoming form, so

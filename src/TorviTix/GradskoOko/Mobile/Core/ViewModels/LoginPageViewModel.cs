@@ -87,8 +87,8 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
         {
             // Inputs are checked before the busy guard and the network check, so invalid input
             // never reaches Login. The service supplies the message.
-            var (succeded, error) = _loginPageVMService.ValidateInputs(Email, Password);
-            if (!succeded)
+            var (succeeded, error) = _loginPageVMService.ValidateInputs(Email, Password);
+            if (!succeeded)
             {
                 DisplayToastSafe(error, 3000);
                 return;

@@ -71,10 +71,10 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
             set => SetProperty(ref _cancelCommand, value);
         }
 
-        public ReportMapPageViewModel(INavigationService navigationService, IDeviceSizesService deviceSizeService, IReportMapPageVMService vmService, IReportLocationPageVMService locationVm, IConfigurationService configurationService) : base(navigationService, deviceSizeService, configurationService)
+        public ReportMapPageViewModel(INavigationService navigationService, IDeviceSizesService deviceSizeService, IReportMapPageVMService vmService, IReportLocationPageVMService locationVmService, IConfigurationService configurationService) : base(navigationService, deviceSizeService, configurationService)
         {
             _vmService = vmService;
-            _locationVmService = locationVm;
+            _locationVmService = locationVmService;
             _configService = configurationService;
             _ct = new CancellationTokenSource();
 
@@ -135,9 +135,9 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
             // A failed border request has already shown its toast; the map then opens with no
             // outline.
             if (Borders == null) return;
-            Xamarin.Forms.Application.Current.Resources.TryGetValue("BorderColor", out var _borderColor);
+            Xamarin.Forms.Application.Current.Resources.TryGetValue("BorderColor", out var borderColor);
             // The cast expects a Color resource named BorderColor in the application resources.
-            Xamarin.Forms.Color color = (Xamarin.Forms.Color)_borderColor;
+            Xamarin.Forms.Color color = (Xamarin.Forms.Color)borderColor;
             var polygon = new Polygon()
             {
                 StrokeWidth = 5,
@@ -157,9 +157,8 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
             {
                 DisplayToastSafe(Strings.StringDictionary["nije_moguce_dohvatiti_granice"]);
             }
-            var borders = response.Data;
             // Null when the request fails, so SetBorders can skip drawing.
-            return borders?.Select(x => new Position(x.Latitude, x.Longitude)).ToList();
+            return response.Data?.Select(x => new Position(x.Latitude, x.Longitude)).ToList();
         }
 
         private void OnPositionSelected(object sender, MapClickedEventArgs args)

@@ -153,19 +153,18 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
                     return;
                 }
 
-                ServiceResponse<PhotoModel> photoModel = await _reportPhotosPageVMService.ProvidePhoto(mediaOption);
+                ServiceResponse<PhotoModel> photoModelResponse = await _reportPhotosPageVMService.ProvidePhoto(mediaOption);
 
                 // A cancelled capture or pick ends quietly, with no error toast.
-                if (photoModel.IsCanceled) return;
+                if (photoModelResponse.IsCanceled) return;
 
-                if (!photoModel.IsSuccess)
+                if (!photoModelResponse.IsSuccess)
                 {
-                    DisplayToastSafe(photoModel.ErrorMessage);
+                    DisplayToastSafe(photoModelResponse.ErrorMessage);
                     return;
                 }
 
-                var model = photoModel.Data;
-                Report.Photos.Add(model.FilePath);
+                Report.Photos.Add(photoModelResponse.Data.FilePath);
 
                 // Always true right after an Add, so Next is enabled after every successful photo.
                 if (Report.Photos.Count > 0)

@@ -201,7 +201,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
             // run only after the upload finished without error.
             await ExecuteIfNotUploading(async () =>
             {
-                var rspns = await _reportSolvePageVMService.SolveCase(new CloseCaseRequestDTO()
+                var response = await _reportSolvePageVMService.SolveCase(new CloseCaseRequestDTO()
                 {
                     TenantId = _configurationService.TenantId,
                     CaseId = Case.Id,
@@ -211,9 +211,9 @@ namespace TorviTix.GradskoOko.Mobile.Core.ViewModels
                     Photos = Report.Photos
                 }, (newProgress) => UploadProgress = newProgress);
 
-                if (!rspns.IsSuccess)
+                if (!response.IsSuccess)
                 {
-                    DisplayToastSafe(rspns.ErrorMessage);
+                    DisplayToastSafe(response.ErrorMessage);
                 }
                 else
                 {
