@@ -44,7 +44,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.Common
 
         public string TenantName
         {
-            get => _preferences.GetPreference(nameof(TenantName), (string)null);
+            get => _preferences.GetPreference(nameof(TenantName), null);
             set => _preferences.SetPreference(nameof(TenantName), value);
         }
 
@@ -62,25 +62,25 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.Common
 
         public string ReportSubject
         {
-            get => _preferences.GetPreference(nameof(ReportSubject), (string)null);
+            get => _preferences.GetPreference(nameof(ReportSubject), null);
             set => _preferences.SetPreference(nameof(ReportSubject), value);
         }
 
         public string ReportDescription
         {
-            get => _preferences.GetPreference(nameof(ReportDescription), (string)null);
+            get => _preferences.GetPreference(nameof(ReportDescription), null);
             set => _preferences.SetPreference(nameof(ReportDescription), value);
         }
 
         public string Link
         {
-            get => _preferences.GetPreference(nameof(Link), (string)null);
+            get => _preferences.GetPreference(nameof(Link), null);
             set => _preferences.SetPreference(nameof(Link), value);
         }
 
         public string LinkDescription
         {
-            get => _preferences.GetPreference(nameof(LinkDescription), (string)null);
+            get => _preferences.GetPreference(nameof(LinkDescription), null);
             set => _preferences.SetPreference(nameof(LinkDescription), value);
         }
 

@@ -64,9 +64,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.Common
         {
             try
             {
-                string result = await SecureStorage.GetAsync(Username);
-
-                return result;
+                return await SecureStorage.GetAsync(Username);
             }
             catch (System.Exception ex)
             {
@@ -96,9 +94,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.Common
         {
             try
             {
-                string result = await SecureStorage.GetAsync(Password);
-
-                return result;
+                return await SecureStorage.GetAsync(Password);
             }
             catch (System.Exception ex)
             {

@@ -160,15 +160,13 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.Common
             // Example: camera denied with read and write granted gives the camera text. Camera and
             // write granted with read denied gives the read text. Any other mix, such as only
             // write denied, gives the combined text.
-            string message = allPermissionsGranted
+            return allPermissionsGranted
                 ? string.Empty
                 : cameraPermissionGranted is not true && storageReadPermissionGranted is true && storageWritePermissionGranted is true
                 ? Strings.StringDictionary["you_must_give_camera_access"]
                 : cameraPermissionGranted is true && storageReadPermissionGranted is not true && storageWritePermissionGranted is true
                 ? Strings.StringDictionary["you_must_give_read_data_access"]
                 : Strings.StringDictionary["app_need_camera_and_storage_rights"];
-
-            return message;
         }
 
         private async Task<string> ProvidePermissionMessageForGallery()
@@ -186,15 +184,13 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.Common
 
             // Photos denied with read granted, or the reverse, each gives its own key; both denied
             // gives the combined text.
-            string message = allPermissionsGranted
+            return allPermissionsGranted
                 ? string.Empty
                 : galleryPermissionGranted is not true && storageReadPermissionGranted is true
                 ? Strings.StringDictionary["you_must_give_camera_access"]
                 : galleryPermissionGranted is true && storageReadPermissionGranted is not true
                 ? Strings.StringDictionary["you_must_give_read_data_access"]
                 : Strings.StringDictionary["app_need_camera_and_storage_rights"];
-
-            return message;
         }
     }
 }

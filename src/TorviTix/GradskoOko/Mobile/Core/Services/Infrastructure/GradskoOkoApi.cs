@@ -263,12 +263,11 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.Infrastructure
                 };
             }
 
-            var result = new ApiResponse<bool>()
+            return new ApiResponse<bool>()
             {
                 IsSuccess = true,
                 Data = response.Data is bool flag && flag
             };
-            return result;
         }
         #endregion
 
@@ -279,13 +278,13 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.Infrastructure
         /// </summary>
         public async Task<ApiResponse<User>> Login(string username, string password, CancellationToken ct)
         {
-            var import = new LoginRequest(_configurationService.TenantId)
+            var input = new LoginRequest(_configurationService.TenantId)
             {
                 Email = username,
                 Password = password
             };
 
-            var response = await _apiService.Post<LoginRequest, LoginResponse>(Service.User.ServiceName, Service.User.Resource.Login, import, ct: ct);
+            var response = await _apiService.Post<LoginRequest, LoginResponse>(Service.User.ServiceName, Service.User.Resource.Login, input, ct: ct);
 
             // Success requires a User in the body. A success response without one counts as
             // failure.

@@ -137,8 +137,8 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.VM
             {
                 // The whole report is serialized into the log entry so the failed request can be
                 // inspected next to the API error message.
-                var error = JsonConvert.SerializeObject(report);
-                await _errorLoggerService.LogError(newReportApiResponse.ErrorMessage, error, _ct.Token, nameof(SendReport));
+                var serializedReport = JsonConvert.SerializeObject(report);
+                await _errorLoggerService.LogError(newReportApiResponse.ErrorMessage, serializedReport, _ct.Token, nameof(SendReport));
                 // The API's own error message takes priority; the localized fallback is used only
                 // when the API gives none.
                 return ServiceResponse<long>.CreateFailed(newReportApiResponse.ErrorMessage ?? NewCaseErrorMessage);

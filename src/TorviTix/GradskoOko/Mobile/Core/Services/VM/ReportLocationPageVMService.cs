@@ -104,9 +104,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.Services.VM
                 return ServiceResponse<ReportLocation>.CreateFailed(EnterLocationManuallyMessage);
             }
 
-            Location location = locationResult.Location;
-
-            return await FetchLocationInfo(location);
+            return await FetchLocationInfo(locationResult.Location);
         }
 
         /// <summary>
