@@ -69,7 +69,7 @@ public partial class FilterPage : BaseScrollableContentPage
     /// </summary>
     private void InitializeComponent()
     {
-        SetValue(ViewModelLocator.AutowireViewModelProperty, (bool?)true);
+        SetValue(ViewModelLocator.AutowireViewModelProperty, true);
 
         var grid = new Grid
         {

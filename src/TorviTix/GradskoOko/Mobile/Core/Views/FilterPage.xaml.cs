@@ -6,7 +6,6 @@ namespace TorviTix.GradskoOko.Mobile.Core.Views
     {
         public FilterPage()
         {
-            // Builds the XAML-defined layout; named elements stay null until this runs.
             InitializeComponent();
         }
     }

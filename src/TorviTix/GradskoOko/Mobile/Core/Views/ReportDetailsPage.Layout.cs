@@ -22,7 +22,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.Views
         private void InitializeComponent()
         {
             this.SetBinding(TitleProperty, "Title");
-            SetValue(ViewModelLocator.AutowireViewModelProperty, (bool?)true);
+            SetValue(ViewModelLocator.AutowireViewModelProperty, true);
 
             var background = new GradskoOkoBackgroundView();
             background.SetValue(GradskoOkoBackgroundView.IsEyeVisibleProperty, false);

@@ -31,7 +31,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.Views
             subjectDetailsLoader.parentValues = new object[] { subjectDetailsTemplate, resources, this };
             resources.Add("SubjectDetailsTemplate", subjectDetailsTemplate);
 
-            SetValue(ViewModelLocator.AutowireViewModelProperty, (bool?)true);
+            SetValue(ViewModelLocator.AutowireViewModelProperty, true);
             Resources = resources;
 
             var rootGrid = new Grid
@@ -266,7 +266,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.Views
             var extension = new ImageResourceExtension { Source = source };
             // ProvideValue gets a null service provider, so the extension must resolve Source
             // without one.
-            return (ImageSource)((IMarkupExtension)extension).ProvideValue(null);
+            return (ImageSource)extension.ProvideValue(null);
         }
     }
 }

@@ -26,10 +26,10 @@ namespace TorviTix.GradskoOko.Mobile.Core.Views.Base
         {
             // A null value is ignored, so clearing StatusBar leaves the previous view in the
             // container.
-            if (bindable is BaseContentPage statusBarView && newValue != null)
+            if (bindable is BaseContentPage page && newValue != null)
             {
                 if (newValue is View view)
-                    statusBarView.StatusBarViewContainer.Content = view;
+                    page.StatusBarViewContainer.Content = view;
             }
         }
 
@@ -50,10 +50,10 @@ namespace TorviTix.GradskoOko.Mobile.Core.Views.Base
         private static void ActionBarViewChanging(BindableObject bindable, object oldValue, object newValue)
         {
             // As with the status bar, setting null keeps the previous action bar view.
-            if (bindable is BaseContentPage actionBarView && newValue != null)
+            if (bindable is BaseContentPage page && newValue != null)
             {
                 if (newValue is View view)
-                    actionBarView.ActionBarViewContainer.Content = view;
+                    page.ActionBarViewContainer.Content = view;
             }
         }
 
@@ -78,8 +78,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.Views.Base
         {
             try
             {
-                var context = BindingContext;
-                if (context is IClosablePage vm)
+                if (BindingContext is IClosablePage vm)
                     Device.BeginInvokeOnMainThread(async () => await vm.Close());
             }
             catch (Exception exception)

@@ -87,9 +87,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.Views.Base
         {
             try
             {
-                var vm = BindingContext;
-
-                if (vm is IClosablePage closablePage)
+                if (BindingContext is IClosablePage closablePage)
                 {
                     Device.BeginInvokeOnMainThread(async () =>
                         {
