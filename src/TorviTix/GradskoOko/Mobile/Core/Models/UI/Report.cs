@@ -1,5 +1,6 @@
 using Prism.Mvvm;
 using TorviTix.GradskoOko.Mobile.Core.Models.Api;
+using TorviTix.GradskoOko.Mobile.Core.Models.Enum;
 using TorviTix.GradskoOko.Mobile.Core.Interfaces;
 using System.Collections.ObjectModel;
 
@@ -23,7 +24,7 @@ namespace TorviTix.GradskoOko.Mobile.Core.Models.UI {
                 SourceId = (int)configurationService.DevicePlatform,
                 GroupId = Details.SelectedGroupId,
                 ClassificationId = Details.SelectedClassificationId != 0 ? (int?)Details.SelectedClassificationId : null,
-                StatusId = 1,
+                StatusId = (int)CaseStatus.New,
                 TypeId = 1,
                 ObjectId = Details.SelectedObjectId,
                 Description = Details.Description,
